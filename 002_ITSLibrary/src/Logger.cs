@@ -14,7 +14,7 @@ namespace ITSLibrary
         /// </summary>
         public static void InitLogFilePath()
         {
-            logPath = GetPath() + "\\" + EXANITSLOG_TXT;
+            logPath = Path.Combine(GetPath(), EXANITSLOG_TXT);
         }
         public static void ToLogFile(string strString)
         {
@@ -47,13 +47,19 @@ namespace ITSLibrary
         }
         /// <summary>
         /// ToLogFile runs before Process.Start because it sets logPath on first use. The log then
-        /// opens in the program associated with .txt files.
+        /// opens in the program associated with .txt files, where the system has one.
         /// </summary>
         public static void DisplayError(string msg)
         {
             Console.ForegroundColor = ConsoleColor.Red;
             ToLogFile(msg);
-            Process.Start(logPath);
+            try
+            {
+                Process.Start(logPath);
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+            }
         }
         public static string GetPath()
         {

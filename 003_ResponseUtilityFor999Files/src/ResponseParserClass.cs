@@ -112,7 +112,7 @@ namespace ResponseUtilityFor999Files
 
         public string WriteContentToFile(string fileName999, List<Problem> list, string receivedFilesFolder)
         {
-            string path = $"{receivedFilesFolder}\\{fileName999}.csv";
+            string path = Path.Combine(receivedFilesFolder, $"{fileName999}.csv");
             using (StreamWriter stw = new StreamWriter(path, true))
             {
                 // The file is opened for append, so the header is written only when the file is

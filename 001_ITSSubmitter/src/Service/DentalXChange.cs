@@ -88,12 +88,12 @@ namespace ITSSubmitter.Service
 
         private static bool IsSending(ApiMode startMode)
         {
-            return startMode == ApiMode.ReceiveAndSend || startMode == ApiMode.SendingOnly;
+            return startMode == ApiMode.BatchSendGet || startMode == ApiMode.BatchSend;
         }
 
         private static bool IsReceiving(ApiMode startMode)
         {
-            return startMode == ApiMode.ReceiveAndSend || startMode == ApiMode.ReceivingOnly;
+            return startMode == ApiMode.BatchSendGet || startMode == ApiMode.BatchGet;
         }
 
         private static void SubmitClaims(string host, string organizationID, string username, string password,
@@ -224,9 +224,9 @@ namespace ITSSubmitter.Service
             return client.ListDirectory(downloadDirectory)
                 .Where(f => {
                     if (!f.IsDirectory) {
-                        if (SubmitOptions.ReceiveType == ReceiveType.Both
-                            || (SubmitOptions.ReceiveType == ReceiveType.Files835 && Is835(f.Name))
-                            || (SubmitOptions.ReceiveType == ReceiveType.XFiles && !Is835(f.Name))) {
+                        if (SubmitOptions.ReceiveType == ReceiveType.All
+                            || (SubmitOptions.ReceiveType == ReceiveType.ERA && Is835(f.Name))
+                            || (SubmitOptions.ReceiveType == ReceiveType.Response && !Is835(f.Name))) {
                             return true;
                         }
                     }
