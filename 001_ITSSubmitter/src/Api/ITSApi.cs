@@ -86,8 +86,8 @@ namespace ITSSubmitter.Api
                 ErrorCode = wsr.ErrorCode;
                 byte[] rawData = null;
                 rawData = Convert.FromBase64String(wsr.Response);
-                // This passes the array type name, not the decoded text, on to HandleResponse.
-                HandleResponse(ErrorCode, rawData.ToString(), false);
+                strResponse = System.Text.Encoding.UTF8.GetString(rawData);
+                HandleResponse(ErrorCode, strResponse, false);
             }
             catch (Exception e)
             {
