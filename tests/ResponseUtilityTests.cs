@@ -2,6 +2,7 @@ using ResponseUtilityFor999Files;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Tests
@@ -37,6 +38,25 @@ namespace Tests
             Assert.StartsWith("1,IK3*NM1*8**8~,6,10,Segment Has Data Element Errors,", rows[1]);
             Assert.StartsWith("1,IK4*3*66*1~,7,-1,Conditional Required Data Element Missing,IK4: See above IK3 Segment,999,", rows[2]);
             Assert.All(new[] { rows[1], rows[2] }, row => Assert.EndsWith("," + path837, row));
+        }
+
+        [Fact]
+        public void AcceptedAcknowledgementGetsOneRowAndA999WithItsReportIsSkipped()
+        {
+            string folder = TestFiles.NewFolder("recv", "archive");
+            string received = Path.Combine(folder, "recv"), path837 = Archive837(Path.Combine(folder, "archive"));
+            string accepted = TestFiles.Write(received, "a.999", Accepted999);
+            TestFiles.Write(received, "old.999", Rejected999);
+            TestFiles.Write(received, "old.999.csv", "reported before");
+            var tuples = new List<Tuple<bool, string, string>>();
+
+            Assert.True(new ParserFor999Files().Process999FileOnTheFly(Path.Combine(folder, "archive"), received, ref tuples));
+
+            var tuple = Assert.Single(tuples);
+            Assert.True(tuple.Item1);
+            Assert.Equal(accepted, tuple.Item2);
+            Assert.Equal(new[] { "1,,-1,-1,Accepted,Accepted,999," + path837 }, File.ReadAllLines(tuple.Item3).Skip(1));
+            Assert.Equal("reported before", File.ReadAllText(Path.Combine(received, "old.999.csv")));
         }
     }
 }

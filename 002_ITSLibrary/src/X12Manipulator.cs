@@ -294,11 +294,11 @@ namespace ITSLibrary
                     ClaimWalk(fileName277, claimlog);
                 }
             }
+            // Duplicates are dropped first, so only new rows count and only files with new rows
+            // are added to type277FileNames.
+            RemoveDuplicates(responseCSVFileName, claimlog);
             if (claimlog.Count > 0)
             {
-                // Duplicates are dropped first, so only files with new rows are added to
-                // type277FileNames.
-                RemoveDuplicates(responseCSVFileName, claimlog);
                 for (int i = claimlog.Count -1; i >= 0; i--)
                 {
                     string claimLog = claimlog[i];
