@@ -35,14 +35,14 @@ namespace ITSWS
                 var request = new XmlDocument();
                 request.Load(context.Request.InputStream);
                 XmlNode call = request.GetElementsByTagName("Body", "http://schemas.xmlsoap.org/soap/envelope/")[0].FirstChild;
+                string operation = call.LocalName;
                 Func<string, string> value = name => call[name, Namespace]?.InnerText ?? string.Empty;
                 int errorCode;
-                string response = Answer(call.LocalName, value, out errorCode);
-                if (call.LocalName == "SendRequest")
+                string response = Answer(operation, value, out errorCode);
+                if (operation == "SendRequest")
                 {
                     response = Convert.ToBase64String(Encoding.UTF8.GetBytes(response));
                 }
-                string operation = call.LocalName;
                 byte[] body = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>"
                     + $"<{operation}Response xmlns=\"{Namespace}\"><{operation}Result><ErrorCode>{errorCode}</ErrorCode><Response>{SecurityElement.Escape(response)}</Response>"
                     + $"</{operation}Result></{operation}Response></soap:Body></soap:Envelope>");
