@@ -81,5 +81,22 @@ namespace Tests
             Assert.Equal(1, wrong.Item1);
             Assert.Contains("ErrorCode: SftpClient error\nRespMessage: Permission denied (password).", wrong.Item2);
         }
+
+        [Fact]
+        public void FailedTransfersAreReportedAndLeaveTheServerFile()
+        {
+            var send = Submit(Encrypt.MachineSpecificEncrypt("dxcpass"), "StartMode=BatchSend", "MessageType=837", "UseTestServer=true", "ClaimFile=" + Path.Combine(work, "missing.837"));
+            Assert.Equal(1, send.Item1);
+            Assert.Contains("ErrorCode: File Error", send.Item2);
+
+            string name = Guid.NewGuid().ToString("N") + ".277";
+            File.WriteAllText(Path.Combine(Root, "TEST/fromEHG", name), "status");
+            Directory.Delete(Path.Combine(work, "received"));
+
+            Assert.Equal(1, Submit(Encrypt.MachineSpecificEncrypt("dxcpass"), "StartMode=BatchGet", "UseTestServer=true", "ReceiveType=All").Item1);
+            Assert.True(File.Exists(Path.Combine(Root, "TEST/fromEHG", name)));
+            Assert.False(File.Exists(Path.Combine(Root, "TEST/fromEHG/done", name)));
+            File.Delete(Path.Combine(Root, "TEST/fromEHG", name));
+        }
     }
 }

@@ -103,8 +103,8 @@ namespace ITSSubmitter.Service
             {
                 LogMessage("---Submitting Files---");
                 LogMessage($"Connecting to DentalXChange SFTP server: {host}");
-                // The outer catch covers connect failures and sets ErrorCode; an upload failure is
-                // caught inside and only logged, so ErrorCode stays unset for it.
+                // The outer catch covers connect failures and the inner one upload failures; both
+                // set ErrorCode.
                 using (var client = new SftpClient(host, username, password))
                 {
                     client.Connect();
@@ -119,6 +119,8 @@ namespace ITSSubmitter.Service
                     catch (Exception e)
                     {
                         Logger.DisplayError(e);
+                        SubmitOptions.ErrorCode = "File Error";
+                        SubmitOptions.RespMessage = e.Message;
                     }
                     finally
                     {
@@ -148,15 +150,16 @@ namespace ITSSubmitter.Service
                         LogMessage("Pulling file list");
                         var files = GetNewFilesOnServer(client, downloadDirectory);
 
-                        // Each file is archived right after its download. DownloadFile swallows
-                        // its own errors, so a failed download is still moved to done on the
-                        // server.
+                        // Each file is archived right after its download. DownloadFile reports its
+                        // own errors, and a file that failed to download stays on the server.
                         files.ForEach(fileName =>
                         {
                             LogMessage($"Pulling file {fileName}");
-                            DownloadFile(client, downloadDirectory, fileName);
-                            LogMessage($"Deleting file {fileName} from the server");
-                            ArchiveFileOnServer(client, downloadDirectory, fileName);
+                            if (DownloadFile(client, downloadDirectory, fileName))
+                            {
+                                LogMessage($"Deleting file {fileName} from the server");
+                                ArchiveFileOnServer(client, downloadDirectory, fileName);
+                            }
                         });
                     }
                     catch (Exception e)
@@ -236,7 +239,7 @@ namespace ITSSubmitter.Service
                 .ToList();
         }
 
-        private static void DownloadFile(SftpClient client, string downloadDirectory, string fileName)
+        private static bool DownloadFile(SftpClient client, string downloadDirectory, string fileName)
         {
             // Path.Combine works on Windows rules, but the folder already ends in "/", so no
             // backslash is added to the remote path.
@@ -254,6 +257,7 @@ namespace ITSSubmitter.Service
                         client.DownloadFile(fromPath, file);
                     }
                 }
+                return true;
             }
             catch (Exception e)
             {
@@ -263,6 +267,12 @@ namespace ITSSubmitter.Service
                 SubmitOptions.RespMessage += $"Error occured while downloading {savingLocation}";
                 Logger.DisplayError(SubmitOptions.RespMessage);
                 Logger.DisplayError("Exception is: " + e.ToString());
+                // A partly written file would be taken as received on the next run.
+                if (File.Exists(savingLocation))
+                {
+                    File.Delete(savingLocation);
+                }
+                return false;
             }
         }
 
@@ -271,7 +281,7 @@ namespace ITSSubmitter.Service
             var fromPath = Path.Combine(downloadDirectory, fileName);
             // Files go to a "done" subfolder that must already exist on the server, or the rename
             // fails and is only logged.
-            var toPath = Path.Combine(Path.Combine(downloadDirectory, "done"), fileName);
+            var toPath = $"{downloadDirectory}done/{fileName}";
             try {
                 // If a file of the same name is already in done, the new copy is deleted instead
                 // of moved.
