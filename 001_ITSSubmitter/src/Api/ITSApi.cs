@@ -106,9 +106,9 @@ namespace ITSSubmitter.Api
 
                     String zipFileName = null;
                     int index = SubmitOptions.ClaimFile.LastIndexOf('.');
-                    // A dot at index 0 is treated as "no extension", so ".837" becomes ".837.zip".
-                    // A dot in a folder name with none in the file name cuts the path there.
-                    if (index > 0)
+                    // A dot at index 0 is treated as "no extension", so ".837" becomes ".837.zip";
+                    // so is a dot in a folder name.
+                    if (index > 0 && index > SubmitOptions.ClaimFile.LastIndexOfAny(new[] { '\\', '/' }))
                     {
                         zipFileName += SubmitOptions.ClaimFile.Substring(0, index);
                     }
