@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
+using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
 
 namespace Tests
@@ -51,6 +53,10 @@ namespace Tests
             Assert.All(numbers, number => Assert.Matches(@"^\d{9}$", number));
             Assert.Equal($"ISA*00~GS*HC~ST*837*{numbers[0]}*005010X222A1~BHT*0019~SE*3*{numbers[0]}~ST*837*{numbers[1]}*005010X222A1~SE*2*{numbers[1]}~GE*2*1~", File.ReadAllText(claim));
 
+            string shortNumber = TestFiles.Write(folder, "short.837", "ISA*00~ST*837*1*005010X222A1~SE*2*1~");
+            string newNumber = X12Manipulator.ReplaceTransactionNumbersWithUniqueIdentifier(shortNumber)[0];
+            Assert.Equal($"ISA*00~ST*837*{newNumber}*005010X222A1~SE*2*{newNumber}~", File.ReadAllText(shortNumber));
+
             string unequal = TestFiles.Write(folder, "unequal.837", "ISA*00~ST*837*0001~BHT~ST*837*0002~BHT~SE*2*0002~");
             Assert.ThrowsAny<Exception>(() => X12Manipulator.ReplaceTransactionNumbersWithUniqueIdentifier(unequal));
             Assert.Equal("ISA*00~ST*837*0001~BHT~ST*837*0002~BHT~SE*2*0002~", File.ReadAllText(unequal));
@@ -89,7 +95,8 @@ namespace Tests
         [Fact]
         public void ClaimStatusReportHasOneRowPerNew277Transaction()
         {
-            TestFiles.Write(folder, "status.277", "ISA*00~GS*HN~ST*277*0001*005010X214~BHT*0085~HL*1**20*1~NM1*PR*2*ACME DENTAL*****PI*62308~TRN*1*CHART7-000123~STC*A7:21*20261213*U*100~AMT*YU*100~SE*9*0001~GE*1*1~IEA*1*1~");
+            TestFiles.Write(folder, "status.277", "ISA*00~GS*HN~ST*277*0001*005010X214~BHT*0085~HL*1**20*1~NM1*PR*2*ACME DENTAL*****PI*62308~TRN*1*CHART7-000123~STC*A7:21*20261213*U*100~AMT*YU*100~SE*9*0001~"
+                + "ST*277*0002*005010X214~NM1*PR*2*ACME DENTAL*****PI*62308~TRN*1*CHART8-12345678901~STC*A1:20*20261213*WQ*50~SE*5*0002~GE*2*1~IEA*1*1~");
             string report = Path.Combine(folder, "report.csv");
             var names = new List<string>();
 
@@ -97,7 +104,8 @@ namespace Tests
 
             Assert.Equal(new[] { "status.277" }, names);
             string[] rows = File.ReadAllLines(report);
-            Assert.Equal(2, rows.Length);
+            Assert.Equal(3, rows.Length);
+            Assert.Contains(",CHART8,12345678901,", rows[2]);
             Assert.EndsWith(",CHART7,123,\"ACME DENTAL\",62308,\"A7:21*20261213*U*100\", Rejected, Acknowledgement/Rejected for Invalid Information, 100, status.277, ", rows[1]);
 
             Assert.False(X12Manipulator.Process277ResponseFiles(folder, report, ref names));
@@ -116,6 +124,32 @@ namespace Tests
             Assert.Equal("first", File.ReadAllText(Path.Combine(month, day + " [000] - resp.txt")));
             Assert.Equal("second", File.ReadAllText(Path.Combine(month, day + " [001] - resp.txt")));
             Assert.False(FileUtil.HandleArchiveFile(Path.Combine(folder, "missing.835"), archive, "resp.txt"));
+        }
+
+        [Fact]
+        public void StreamedZipIsUnzippedAndAReadFileIsReleased()
+        {
+            string zip = Path.Combine(folder, "streamed.zip");
+            using (var stream = new ForwardOnlyStream())
+            {
+                using (var zos = new ZipOutputStream(stream) { IsStreamOwner = false })
+                {
+                    zos.PutNextEntry(new ZipEntry("resp.835"));
+                    zos.Write(Encoding.ASCII.GetBytes("ISA*00~ST*835*0001~"), 0, 19);
+                }
+                File.WriteAllBytes(zip, stream.ToArray());
+            }
+
+            FileUtil.UnZipFile(zip, Path.Combine(folder, "resp.835"));
+
+            Assert.Equal("ISA*00~ST*835*0001~", File.ReadAllText(Path.Combine(folder, "resp.835")));
+            Assert.Equal(File.ReadAllBytes(zip), FileUtil.readByteArrayFromFile(zip));
+            File.WriteAllText(zip, "replaced");
+        }
+
+        private class ForwardOnlyStream : MemoryStream
+        {
+            public override bool CanSeek => false;
         }
 
         [Fact]

@@ -26,10 +26,11 @@ namespace ITSLibrary
             try
             {
 
-                FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
-                BinaryReader br = new BinaryReader(fs);
-                long numBytes = new FileInfo(fileName).Length;
-                buff = br.ReadBytes((int)numBytes);
+                using (BinaryReader br = new BinaryReader(new FileStream(fileName, FileMode.Open, FileAccess.Read)))
+                {
+                    long numBytes = new FileInfo(fileName).Length;
+                    buff = br.ReadBytes((int)numBytes);
+                }
 
             }
             catch (Exception ex)
@@ -62,7 +63,9 @@ namespace ITSLibrary
                     if (fileName != String.Empty)
                     {
                         int size = 2048;
-                        byte[] data = new byte[theEntry.Size];
+                        // An archive written as a stream leaves the size unknown (-1) until the
+                        // entry is read, so it is read in chunks of that many bytes.
+                        byte[] data = new byte[theEntry.Size < 0 ? size : theEntry.Size];
                         while (true)
                         {
                             size = s.Read(data, 0, data.Length);

@@ -111,9 +111,9 @@ namespace ITSLibrary
             // length.
             if (splittedSegment[(int)element].Length < (int)DataElementLength.NYMedicaid)
             {
-                // Replace also removes the trailing '~' with the old value, so it is added back,
-                // e.g. "~SE*25*0001~" becomes "~SE*25*123456789~".
-                string updatedSegment = matchedSegment.Replace(splittedSegment[(int)element], newValue);
+                // Only this element is replaced, and its trailing '~' goes with the old value, so it
+                // is added back, e.g. "~SE*25*0001~" becomes "~SE*25*123456789~".
+                string updatedSegment = string.Join("*", splittedSegment.Select((value, i) => i == (int)element ? newValue : value));
                 // Find if the field ends with ~
                 if (splittedSegment[(int)element].EndsWith("~"))
                 {
@@ -373,7 +373,7 @@ namespace ITSLibrary
                 }
                 // Payer and message are quoted because they may contain commas.
                 claimlog.Add(string.Format("{0},{1},{2},\"{3}\",{4},\"{5}\", {6}, {7}, {8}, {9}, {10}",
-                    filePath, patientGroup, int.Parse(refControl), payer, payerNum, message, ackStatus, statusDesc, amount, filename, errorMsg));
+                    filePath, patientGroup, refControl, payer, payerNum, message, ackStatus, statusDesc, amount, filename, errorMsg));
             }
             return count;
         }
