@@ -14,7 +14,7 @@ namespace ResponseUtilityFor999Files
         private static readonly Dictionary<string, string> problem999 = new Dictionary<string, string>
         {
             { ik3_error, "Segment Has Data Element Errors" },
-            { "IK4\\*(\\d{1,4})\\*(\\d{1,4})\\*(\\d{1,4})~", "Conditional Required Data Element Missing" }
+            { "IK4\\*(\\d{1,4})\\*(\\d{1,4})\\*(\\w{1,3})(\\*[^~]*)?~", "Conditional Required Data Element Missing" }
         };
 
         private static readonly Dictionary<string, string> ik3_errors = new Dictionary<string, string>
@@ -64,9 +64,9 @@ namespace ResponseUtilityFor999Files
                 // trace as the context.
                 int startIndex = (line_number < 6 ? lineStartAndEnds[0][1] : lineStartAndEnds[line_number - 6][1]);
                 int length = (lineStartAndEnds[line_number + 3][1] - startIndex);
-                // Commas become spaces so the excerpt stays in one CSV column, and the leading
-                // tilde plus one more character are dropped.
-                string correspondingText = fullText.Substring(startIndex, length).Replace(",", " ").Substring(2);
+                // Commas become spaces and line breaks are dropped so the excerpt stays in one CSV
+                // column and row, and the leading tilde plus one more character are dropped.
+                string correspondingText = fullText.Substring(startIndex, length).Replace(",", " ").Substring(2).Replace("\r", "").Replace("\n", "");
                 return correspondingText;
             }
             catch (Exception ex)
@@ -83,11 +83,11 @@ namespace ResponseUtilityFor999Files
             }
             DirectoryInfo d = new DirectoryInfo(path);
             // Every file under the archive is read in full, and the first one containing "ST*837*"
-            // plus the control id wins. A prefix match can pick a file whose id is longer.
+            // plus the whole control id wins.
             foreach (FileInfo f in d.GetFiles("*", SearchOption.AllDirectories))
             {
                 string fullText = File.ReadAllText(f.FullName);
-                if (fullText.Contains("ST*837*" + controlId))
+                if (fullText.Contains("ST*837*" + controlId + "*") || fullText.Contains("ST*837*" + controlId + "~"))
                 {
                     return f.FullName;
                 }
@@ -99,7 +99,7 @@ namespace ResponseUtilityFor999Files
         {
             return new Problem()
             { 
-                ID = int.Parse(controlNumber),
+                ID = int.TryParse(controlNumber, out int id) ? id : 0,
                 ERROR_5010X = match.Groups[0].Value,
                 LINE_SOURCE = sourceLineNum,
                 LINE_TARGET = lineNum,
@@ -142,7 +142,7 @@ namespace ResponseUtilityFor999Files
                 {
                     string fileName999 = Path.GetFileName(rdfl);
 
-                    if (Regex.IsMatch(fileName999, filename999Pattern) && (new FileInfo($"{rdfl}.csv")).Exists == false)
+                    if (Regex.IsMatch(fileName999, filename999Pattern) && (new FileInfo(Path.Combine(receivedFilesFolder, $"{fileName999}.csv"))).Exists == false)
                     {
                         string content = File.ReadAllText(rdfl);
                         Tuple<bool, List<Problem>> acceptedTo999FileToProblemList = CreateAcceptedToErrorListTupleFrom999File(content, archivedFilesFolder);
@@ -164,7 +164,7 @@ namespace ResponseUtilityFor999Files
         {
             List<Problem> problemList = new List<Problem>();
             // This is the AK2 control number of the first 837 set. If nothing matches it is empty,
-            // the 837 search returns an empty path, and int.Parse in createProblem throws.
+            // the 837 search returns an empty path, and createProblem gives the rows id 0.
             string controlNumber = Regex.Match(content, controlPattern999).Groups[1].Value;
             string path837 = string.Empty;
             foreach (var p in problem999)
