@@ -84,8 +84,7 @@ namespace ITSSubmitter.Api
                 string strParamData = string.Empty;
                 wsr = ws.SendRequest(SubmitOptions.UserId, SubmitOptions.Password, SubmitOptions.MessageType, strParamData);
                 ErrorCode = wsr.ErrorCode;
-                byte[] rawData = null;
-                rawData = Convert.FromBase64String(wsr.Response);
+                byte[] rawData = Convert.FromBase64String(wsr.Response);
                 strResponse = System.Text.Encoding.UTF8.GetString(rawData);
                 HandleResponse(ErrorCode, strResponse, false);
             }
@@ -104,17 +103,17 @@ namespace ITSSubmitter.Api
                     Logger.ToDebug("PutFile");
                     Crc32 crc = new Crc32();
 
-                    String zipFileName = null;
+                    String zipFileName;
                     int index = SubmitOptions.ClaimFile.LastIndexOf('.');
                     // A dot at index 0 is treated as "no extension", so ".837" becomes ".837.zip";
                     // so is a dot in a folder name.
                     if (index > 0 && index > SubmitOptions.ClaimFile.LastIndexOfAny(new[] { '\\', '/' }))
                     {
-                        zipFileName += SubmitOptions.ClaimFile.Substring(0, index);
+                        zipFileName = SubmitOptions.ClaimFile.Substring(0, index);
                     }
                     else
                     {
-                        zipFileName += SubmitOptions.ClaimFile;
+                        zipFileName = SubmitOptions.ClaimFile;
                     }
 
                     zipFileName += ".zip";
@@ -143,10 +142,9 @@ namespace ITSSubmitter.Api
 
                         if (postData != null)
                         {
-                            string field2 = String.Empty;
-                            field2 = Convert.ToBase64String(postData, 0, postData.Length);
+                            string zipData = Convert.ToBase64String(postData);
 
-                            wsr = ws.PutFile(SubmitOptions.UserId, SubmitOptions.Password, SubmitOptions.MessageType, field2);
+                            wsr = ws.PutFile(SubmitOptions.UserId, SubmitOptions.Password, SubmitOptions.MessageType, zipData);
 
                             ErrorCode = wsr.ErrorCode;
                         }
@@ -173,15 +171,14 @@ namespace ITSSubmitter.Api
                 ErrorCode = wsr.ErrorCode;
                 if (ErrorCode == 0)
                 {
-                    byte[] recievedBytes = null;
-                    recievedBytes = Convert.FromBase64String(wsr.Response);
+                    byte[] receivedBytes = Convert.FromBase64String(wsr.Response);
 
                     // The zip is written to the working directory under a fixed name, so each call
                     // overwrites the last one.
                     BinaryWriter writer = new BinaryWriter(new FileStream("recvfile.zip", FileMode.Create));
                     try
                     {
-                        writer.Write(recievedBytes);
+                        writer.Write(receivedBytes);
                     }
                     finally
                     {
