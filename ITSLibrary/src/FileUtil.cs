@@ -54,7 +54,6 @@ namespace ITSLibrary
                 while ((theEntry = s.GetNextEntry()) != null)
                 {
 
-                    Path.GetDirectoryName(theEntry.Name);
                     string fileName = Path.GetFileName(theEntry.Name);
 
                     Logger.ToDebug("UnZipFile : " + fileName);
@@ -73,7 +72,7 @@ namespace ITSLibrary
                             {
                                 // A byte 26 (Ctrl-Z) at the end of a chunk is dropped, so it is
                                 // not copied into the output.
-                                if (data[size - 1] == ((char)26))
+                                if (data[size - 1] == 26)
                                     size--;
                                 streamWriter.Write(data, 0, size);
                             }

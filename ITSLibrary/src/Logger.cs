@@ -63,8 +63,7 @@ namespace ITSLibrary
         }
         public static string GetPath()
         {
-            var dirname = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            return dirname;
+            return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         }
     }
 

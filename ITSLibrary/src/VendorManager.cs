@@ -28,9 +28,7 @@ namespace ITSLibrary
 
             if (content.Contains(dentalIdStr))
             {
-                // These log messages spell out both IDs, so changing the constants means updating
-                // these strings too.
-                Logger.ToLogFile("Updating submitter id to from 911294999 to 911294888...");
+                Logger.ToLogFile("Updating submitter id to from " + DENTAL_VENDOR_ID + " to " + MEDICAL_VENDOR_ID + "...");
                 content = content.Replace(dentalIdStr, medicalIdStr);
                 File.WriteAllText(claimFilePath, content);
 
@@ -49,7 +47,7 @@ namespace ITSLibrary
             }
             else if (content.Contains(medicalIdStr))
             {
-                Logger.ToLogFile("This claim's submitter id is already 911294888");
+                Logger.ToLogFile("This claim's submitter id is already " + MEDICAL_VENDOR_ID);
                 status = true;
             }
             else

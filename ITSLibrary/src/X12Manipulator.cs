@@ -97,9 +97,9 @@ namespace ITSLibrary
             // Concatenate  timestamp and random number
             string concatenatedValue = $"{timestampMilliseconds}{randomNumber}";
             // Convert the concatenated value back to a number
-            string ninesComplement = long.Parse(concatenatedValue).ToString();
+            string number = long.Parse(concatenatedValue).ToString();
             // Ensure the result is at most 9 digits
-            return ninesComplement.Substring(ninesComplement.Length - 9);
+            return number.Substring(number.Length - 9);
         }
 
         private static bool ReplaceSegmentValueAndUpdateFileContent(ref string fileContent, Match match, DataElement element, string newValue)
@@ -182,16 +182,16 @@ namespace ITSLibrary
         public static bool PreSubmissionValidation(string claimFileName, string problemCSVFileName)
         {
             List<string> logRows = new List<string>();
-            string n = File.ReadAllText(claimFileName);
+            string fileContent = File.ReadAllText(claimFileName);
             bool isSuccess = true;
-            string payerId = Regex.Match(n, metaDataPattern).Groups[2].Value;
+            string payerId = Regex.Match(fileContent, metaDataPattern).Groups[2].Value;
             foreach (KeyValuePair<string, string> kvp in problem_837)
-                if (Regex.IsMatch(n, kvp.Key))
+                if (Regex.IsMatch(fileContent, kvp.Key))
                 {
-                    foreach (Match m in Regex.Matches(n, kvp.Key))
+                    foreach (Match m in Regex.Matches(fileContent, kvp.Key))
                     {
                         // Line numbers count segments from 1.
-                        int lineNum = GetLineNumber(m.Index, n);
+                        int lineNum = GetLineNumber(m.Index, fileContent);
                         string logRow = string.Format("{0}, {1},{2},{3}", claimFileName, kvp.Key, lineNum, kvp.Value);
                         logRows.Add(logRow);
                     }
@@ -199,12 +199,12 @@ namespace ITSLibrary
 
             foreach (KeyValuePair<string, string> kvp in problemSVD_837)
             {
-                if (Regex.IsMatch(n, kvp.Key))
+                if (Regex.IsMatch(fileContent, kvp.Key))
                 {
-                    string[] lines = n.Split('~');
-                    foreach (Match m in Regex.Matches(n, kvp.Key))
+                    string[] lines = fileContent.Split('~');
+                    foreach (Match m in Regex.Matches(fileContent, kvp.Key))
                     {
-                        int index = GetLineNumber(m.Index, n);
+                        int index = GetLineNumber(m.Index, fileContent);
                         int lineNum = index;
                         // The SVD match starts at the '~' before SVD, so lineNum is the SVD's
                         // 1-based segment number. Used as a 0-based index into lines, it points at
@@ -302,10 +302,10 @@ namespace ITSLibrary
                 for (int i = claimlog.Count -1; i >= 0; i--)
                 {
                     string claimLog = claimlog[i];
-                    string temp = Path.GetFileName(claimLog.Split(',')[0]);
-                    if ((temp.Length > 0) && (!type277FileNames.Contains(temp)))
+                    string fileName = Path.GetFileName(claimLog.Split(',')[0]);
+                    if ((fileName.Length > 0) && (!type277FileNames.Contains(fileName)))
                     {
-                        type277FileNames.Add(temp);
+                        type277FileNames.Add(fileName);
                     }
                 }
                 WriteLogToFile(responseCSVFileName, claimlog, string.Join(",", new string[] { "FilePath", "Chart", "Trx #", "Payer", "Payer#", "Message", "Status", "Status Description", "Amount", "FileName", "ErrorMsg" }));
@@ -323,19 +323,19 @@ namespace ITSLibrary
         {
             int count = 0;
             string filename = Path.GetFileName(filePath);
-            string n = File.ReadAllText(filePath);
+            string fileContent = File.ReadAllText(filePath);
             string patientGroup, refControl, message;
             string statusDesc = "";
             string ackStatus = "";
             decimal amount;
-            foreach (Match m in Regex.Matches(n, @"ST\*277\*\d{1,6}\*005010X214~"))
+            foreach (Match m in Regex.Matches(fileContent, @"ST\*277\*\d{1,6}\*005010X214~"))
             {
                 count += 1;
                 // The trace value splits at its hyphen: the text before it becomes the chart, the
                 // digits after it the transaction number.
-                if(Regex.IsMatch(n.Substring(m.Index), @"TRN\*1\*(\S{1,14})-(\d{1,14})~"))
+                if(Regex.IsMatch(fileContent.Substring(m.Index), @"TRN\*1\*(\S{1,14})-(\d{1,14})~"))
                 {
-                    var tm = Regex.Match(n.Substring(m.Index), @"TRN\*1\*(\S{1,14})-(\d{1,14})~");
+                    var tm = Regex.Match(fileContent.Substring(m.Index), @"TRN\*1\*(\S{1,14})-(\d{1,14})~");
                     patientGroup = tm.Groups[1].Length > 0 ? tm.Groups[1].Value : "0";
                     try
                     {
@@ -354,18 +354,18 @@ namespace ITSLibrary
                     refControl = "0";
                 }
                 // Holds the content of the first STC after this ST, without "STC*".
-                message = Regex.Match(n.Substring(m.Index), @"STC\*(.*?)~").Groups[1].Value; 
+                message = Regex.Match(fileContent.Substring(m.Index), @"STC\*(.*?)~").Groups[1].Value; 
                 var messageData = message.Split('*');
                 // The last element is reported as error text only when there are more than eight
                 // elements.
                 var errorMsg = messageData.Count() > 8 ? messageData.Last() : "";
                 ackStatus = GetAcknowledgementStatus(message, ref statusDesc);
-                var payer = Regex.Match(n.Substring(m.Index), @"NM1\*PR\*2\*(.{1,100}?)\*").Groups[1].Value;
-                var payerNum = Regex.Match(n.Substring(m.Index), @"\*PI\*(\S{1,10}?)~").Groups[1].Value;
+                var payer = Regex.Match(fileContent.Substring(m.Index), @"NM1\*PR\*2\*(.{1,100}?)\*").Groups[1].Value;
+                var payerNum = Regex.Match(fileContent.Substring(m.Index), @"\*PI\*(\S{1,10}?)~").Groups[1].Value;
                 try
                 {
                     // With no matching AMT the value is empty, fails to parse and yields 0.
-                    amount = decimal.Parse(Regex.Match(n.Substring(m.Index), @"AMT\*(\S{1,3})\*(\S{1,10}?)~").Groups[2].Value);
+                    amount = decimal.Parse(Regex.Match(fileContent.Substring(m.Index), @"AMT\*(\S{1,3})\*(\S{1,10}?)~").Groups[2].Value);
                 }
                 catch (Exception)
                 {

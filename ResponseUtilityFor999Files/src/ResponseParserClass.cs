@@ -138,16 +138,16 @@ namespace ResponseUtilityFor999Files
                 // here ends in "999", so the order among them comes from the sort.
                 rawDataFilesList.Sort((a, b) => a.Substring(a.Length - 3).CompareTo(b.Substring(b.Length - 3)));
 
-                foreach (string rdfl in rawDataFilesList)
+                foreach (string filePath999 in rawDataFilesList)
                 {
-                    string fileName999 = Path.GetFileName(rdfl);
+                    string fileName999 = Path.GetFileName(filePath999);
 
                     if (Regex.IsMatch(fileName999, filename999Pattern) && (new FileInfo(Path.Combine(receivedFilesFolder, $"{fileName999}.csv"))).Exists == false)
                     {
-                        string content = File.ReadAllText(rdfl);
+                        string content = File.ReadAllText(filePath999);
                         Tuple<bool, List<Problem>> acceptedTo999FileToProblemList = CreateAcceptedToErrorListTupleFrom999File(content, archivedFilesFolder);
                         string csvFilePath = WriteContentToFile(fileName999, acceptedTo999FileToProblemList.Item2, receivedFilesFolder);
-                        acceptedTo999FileToCSVFileTupleList.Add(new Tuple<bool, string, string>(acceptedTo999FileToProblemList.Item1, rdfl, csvFilePath));
+                        acceptedTo999FileToCSVFileTupleList.Add(new Tuple<bool, string, string>(acceptedTo999FileToProblemList.Item1, filePath999, csvFilePath));
                     }
                 }
                 // Returns false on the first failure. Reports written and tuples added before that
